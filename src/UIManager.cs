@@ -306,8 +306,8 @@ public class UIManager : MonoBehaviour
         // SettingPanel 初始化
         BGMSlider.value = BGMVolume;    
         SFXSlider.value = SFXVolume;
-        // The text shows the saved index while arrows change only the temporary index; saving does
-        // not copy it back or call UpdateWindowSize.
+        // The arrows start from the saved choice; saving copies the choice back and applies it.
+        windowSizeIndex_Temp = windowSizeIndex;
         windowSizeText.text = windowSettingList[windowSizeIndex];
 
         AudioManager.Instance.TriggerSFX(NormalButtonClip);
@@ -343,6 +343,8 @@ public class UIManager : MonoBehaviour
         // Volumes are applied only on save; slider moves are not heard until then.
         AudioManager.Instance.AdjustBGMVolume(BGMVolume);
         AudioManager.Instance.AdjustSFXVolume(SFXVolume);
+        windowSizeIndex = windowSizeIndex_Temp;
+        UpdateWindowSize(windowSizeIndex);
         ReturnButton();
     }
 
