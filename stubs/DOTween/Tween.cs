@@ -50,7 +50,6 @@ namespace DG.Tweening
 
         public void Restart() { if (!killed) Rewind(); }
 
-        public bool IsActive() => !killed;
     }
 
     // Tweens one value held as a Vector4 (float in X, Vector3 in XYZ, Color in XYZW).

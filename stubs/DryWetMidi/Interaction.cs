@@ -10,7 +10,6 @@ namespace Melanchall.DryWetMidi.Interaction
     {
         public long Time { get; set; }
         public long EndTime { get; set; }
-        public long Length => EndTime - Time;
         public int NoteNumber { get; set; }
         public NoteName NoteName => (NoteName)(NoteNumber % 12);
     }

@@ -54,7 +54,6 @@ public struct AnimatorStateInfo
     }
     public float length { get; }
     public float normalizedTime { get; }
-    public int shortNameHash => Animator.StringToHash(n ?? "");
     public bool IsName(string name) => name == n || name == "Base Layer." + n;
 }
 
@@ -86,7 +85,6 @@ public class AudioSource : Behaviour
 {
     public AudioClip clip;
     public float volume = 1, time;
-    public bool loop;
     bool paused;
     public bool isPlaying { get; private set; }
 
@@ -109,8 +107,8 @@ public class AudioSource : Behaviour
         if (!isPlaying) return;
         time += dt;
         if (time < clip.length) return;
-        if (loop && clip.length > 0) time %= clip.length;
-        else { time = clip.length; isPlaying = false; }
+        time = clip.length;
+        isPlaying = false;
     }
 }
 
@@ -118,7 +116,6 @@ public class AudioSource : Behaviour
 public class Collider2D : Behaviour
 {
     public Vector2 offset, size = Vector2.one;
-    public bool isTrigger;
 }
 
 public class BoxCollider2D : Collider2D { }

@@ -38,7 +38,6 @@ public static class SceneManager
     }
 
     public static Scene GetSceneByName(string name) => new(Engine.scenes.Find(s => s.name == name));
-    public static Scene GetActiveScene() => new(Engine.active);
 
     public static bool SetActiveScene(Scene scene)
     {
