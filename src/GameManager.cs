@@ -69,6 +69,8 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void StartGame()
     {
+        // 重载期间不处于 Playing，歌曲停止不会被当作结束
+        CurrentState = GameState.MainMenu;
         AudioManager.Instance.BGMAudioSource.Stop();
         CheckPointManager.Instance.ResetCheckPoint();
         // The level reloads behind a black mask, which fades out once it is loaded.

@@ -227,6 +227,12 @@ public class JobTests : GameTest
         Assert.InRange(SongTime, 0f, 0.3f);
         Assert.Equal(new[] { "GamingPanel", "PlayPanel" }, ActivePanels());
 
+        // A restart clicked during play reloads the level without ending the game.
+        Run("wait 1", "click ReStartButton", "wait 0.3");
+        Assert.Equal(GameState.Playing, State);
+        Assert.InRange(SongTime, 0f, 0.3f);
+        Assert.Equal(new[] { "GamingPanel", "PlayPanel" }, ActivePanels());
+
         Run("click PauseGameButton", "click BackToMainMenuButton", "wait 0.3");
         Assert.Equal(new[] { "StartPanel" }, ActivePanels());
         Assert.Equal(GameState.MainMenu, State);
