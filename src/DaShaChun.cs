@@ -133,12 +133,10 @@ public class DaShaChun : MonoBehaviour, IUpdatableMelodyObject
         // Clearing the input stops one press from scoring on other obstacles this frame.
         InputManager.Instance.inputTime_Attack = -1f;
         
-        // This writes to the prefab asset itself, so the spawned copy takes this lane's sorting
-        // layer.
-        HitFXPrefab.GetComponent<SpriteRenderer>().sortingLayerName = mainBodyRenderer.sortingLayerName;
-
-        // Parented to the player so the hit effect moves with them.
-        Instantiate(HitFXPrefab, transform.position + new Vector3(0.3f, 0.25f, 0f), Quaternion.identity, PlayerControl.Instance.transform);
+        // Parented to the player so the hit effect moves with them; the spawned copy, not the
+        // prefab asset, takes this lane's sorting layer.
+        Instantiate(HitFXPrefab, transform.position + new Vector3(0.3f, 0.25f, 0f), Quaternion.identity, PlayerControl.Instance.transform)
+            .GetComponent<SpriteRenderer>().sortingLayerName = mainBodyRenderer.sortingLayerName;
         Instantiate(HitParticle, transform.position + new Vector3(0.3f, 0.25f, 0f), HitParticle.transform.rotation);
 
         // Perfect when bias is within perfectTime, otherwise it is a great hit because the window

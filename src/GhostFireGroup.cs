@@ -65,13 +65,16 @@ public class GhostFireGroup : MonoBehaviour, IUpdatableMelodyObject
             isTrigger = false;
             currentGhostFireIndex = 0;
         }
-        foreach (var item in ghostFires)
+        // A group that stays collected keeps its fires collected; otherwise every fire's position,
+        // scale and flag are restored, and its own Update switches the collider back on.
+        if (isTrigger == false)
         {
-            // Every fire's position, scale and flag are restored, but the collider disabled on
-            // collection is not re-enabled here.
-            item.transform.localPosition = item.GetComponent<GhostFire>().orginalPosition;
-            item.transform.DOScale(1, 0);
-            item.GetComponent<GhostFire>().isTrigger = false;
+            foreach (var item in ghostFires)
+            {
+                item.transform.localPosition = item.GetComponent<GhostFire>().orginalPosition;
+                item.transform.DOScale(1, 0);
+                item.GetComponent<GhostFire>().isTrigger = false;
+            }
         }
         signBodyRenderer.enabled = true;
     }

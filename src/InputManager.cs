@@ -182,17 +182,21 @@ public class InputManager : MonoBehaviour
         if (Application.platform == RuntimePlatform.WebGLPlayer)
         {
             UnityWebRequest request = UnityWebRequest.Get(path);
-            request.SendWebRequest();
 
-            // This busy-waits on the main thread and blocks the frame until the download is done;
-            // on failure midiFile stays null and auto mode adds no events.
-            while (!request.isDone) { }
-
-            if (request.result == UnityWebRequest.Result.Success)
+            // WebGL downloads only between frames, so the file is read once the request completes
+            // rather than waited for on the main thread; the notes are taken there too, as Update
+            // reads them once midiFile is set. On failure midiFile stays null and auto mode adds
+            // no events.
+            request.SendWebRequest().completed += _ =>
             {
-                using var stream = new MemoryStream(request.downloadHandler.data);
-                midiFile = Melanchall.DryWetMidi.Core.MidiFile.Read(stream);
-            }
+                if (request.result == UnityWebRequest.Result.Success)
+                {
+                    using var stream = new MemoryStream(request.downloadHandler.data);
+                    midiFile = Melanchall.DryWetMidi.Core.MidiFile.Read(stream);
+                    array = midiFile.GetNotes().ToArray();
+                }
+                request.Dispose();
+            };
         }
         else
         {

@@ -104,9 +104,9 @@ public class WeiMianShiJie : MonoBehaviour, IUpdatableMelodyObject
         PlayerControl.Instance.Attack(TriggerClip, biasTime);
         // Consumes the press so one attack cannot hit a second enemy.
         InputManager.Instance.inputTime_Attack = -1f;
-        // Sets the layer on the prefab asset itself so the spawned copy draws in the enemy's lane.
-        HitFXPrefab.GetComponent<SpriteRenderer>().sortingLayerName = mainBodyRenderer.sortingLayerName;
-        Instantiate(HitFXPrefab, this.transform.position + new Vector3(0.3f, 0.25f, 0), Quaternion.identity, PlayerControl.Instance.transform);
+        // Sets the layer on the spawned copy, not the prefab asset, so it draws in the enemy's lane.
+        Instantiate(HitFXPrefab, this.transform.position + new Vector3(0.3f, 0.25f, 0), Quaternion.identity, PlayerControl.Instance.transform)
+            .GetComponent<SpriteRenderer>().sortingLayerName = mainBodyRenderer.sortingLayerName;
         Instantiate(HitParticle, this.transform.position + new Vector3(0.3f, 0.25f, 0), HitParticle.transform.rotation);
         if (Mathf.Abs(biasTime) <= GameManager.perfectTime)
         {

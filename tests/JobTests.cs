@@ -205,6 +205,8 @@ public class JobTests : GameTest
         Assert.Equal(1, CheckPointManager.Instance.replayCount);
         Assert.Equal(1f, Find<DaShaChun>(27).mainBodyRenderer.color.a);
         Assert.Equal(0f, Find<CrackStone>(9).mainBodyRenderer.color.a);
+        // Ghost fires collected before the checkpoint stay collected.
+        Assert.All(Find<GhostFireGroup>(15).ghostFires, fire => Assert.True(fire.GetComponent<GhostFire>().isTrigger && fire.transform.localScale.x == 0));
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
         string url;
@@ -26,6 +26,8 @@ namespace UnityEngine.Networking
             isDone = true;
             return new AsyncOperation { isDone = true };
         }
+
+        public void Dispose() => downloadHandler.data = null;
     }
 
     public class DownloadHandler
