@@ -54,6 +54,7 @@ public class GhostFire : MonoBehaviour
             
             // Disabled right away so the player is not hurt again while still overlapping.
             _collider.enabled = false;
+            isTrigger = true;
         }
     }
 }

@@ -9,6 +9,7 @@ public class Spike : MonoBehaviour, IUpdatableMelodyObject
     public EventSO gameEvent;
     private PolygonCollider2D _collider;
     private SpriteRenderer spriteRenderer;
+    private bool isTrigger;
     private float triggerTime;
     public float TriggerTime => triggerTime;
 
@@ -51,13 +52,14 @@ public class Spike : MonoBehaviour, IUpdatableMelodyObject
         bool isPosClose = Vector2.Distance(PlayerControl.Instance.transform.position, transform.position) < 1f;
         if (isYAligned && isPosClose)
         {
-            if (!_collider.enabled)
+            if (!_collider.enabled && !isTrigger)
             {
                 _collider.enabled = true;
             }
         }
         else if (!isYAligned || !isPosClose)
         {
+            isTrigger = false;
             if (_collider.enabled)
             {
                 _collider.enabled = false;
@@ -75,9 +77,10 @@ public class Spike : MonoBehaviour, IUpdatableMelodyObject
         if (collision.CompareTag("Player"))
         {
             PlayerControl.Instance.Hurt();
-            // Disabled after one hit so a single contact hurts only once, until the next update
-            // switches it back on.
+            // Disabled after one hit and kept off until the player leaves, so a single contact
+            // hurts only once.
             _collider.enabled = false;
+            isTrigger = true;
         }
     }
 }

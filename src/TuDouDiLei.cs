@@ -18,6 +18,7 @@ public class TuDouDiLei : MonoBehaviour, IUpdatableMelodyObject
     private PolygonCollider2D tudouCollider;
     private Animator animator;
     private SpriteRenderer spriteRenderer;
+    private bool isTrigger;
     private float triggerTime;
     public float TriggerTime => triggerTime;
 
@@ -68,11 +69,17 @@ public class TuDouDiLei : MonoBehaviour, IUpdatableMelodyObject
             return;
         }
         // The collider is enabled for one update and disabled on the next, so contact is tested on
-        // alternate frames while near.
-        if (Vector2.Distance(PlayerControl.Instance.transform.position, transform.position) < 1 && tudouCollider.isActiveAndEnabled == false)
+        // alternate frames while near; once the mine has gone off it stays off until the player
+        // has left its range.
+        bool isPosClose = Vector2.Distance(PlayerControl.Instance.transform.position, transform.position) < 1;
+        if (isPosClose && tudouCollider.isActiveAndEnabled == false && !isTrigger)
         {
             tudouCollider.enabled = true;
             return;
+        }
+        if (!isPosClose)
+        {
+            isTrigger = false;
         }
         tudouCollider.enabled = false;
     }
@@ -98,6 +105,7 @@ public class TuDouDiLei : MonoBehaviour, IUpdatableMelodyObject
             Instantiate(particle3, this.transform.position + new Vector3(0, 0.2f, 0), particle3.transform.rotation, transform);
             Instantiate(particle4, this.transform.position + new Vector3(0, 0.2f, 0), particle4.transform.rotation, transform);
             tudouCollider.enabled = false;
+            isTrigger = true;
         }
     }
 }
