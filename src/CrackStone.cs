@@ -20,7 +20,7 @@ public class CrackStone : MonoBehaviour, IUpdatableMelodyObject
     
     private float biasTime;
 
-    private Vector3 orignPosition;
+    private Vector3 originPosition;
     
     //订阅
     private void OnEnable()
@@ -44,7 +44,7 @@ public class CrackStone : MonoBehaviour, IUpdatableMelodyObject
 
         // Original position is captured at initialize time, so reset returns to where it stood
         // then.
-        orignPosition = transform.localPosition;
+        originPosition = transform.localPosition;
         
         mainAnimator.Play("Idle", 0, 0f); 
         
@@ -64,7 +64,7 @@ public class CrackStone : MonoBehaviour, IUpdatableMelodyObject
         if (isTrigger && triggerTime >= CheckPointManager.Instance.checkPointTime)
         {
             mainBodyRenderer.DOFade(1f, 0.2f);  
-            transform.DOLocalMoveX(orignPosition.x, 0.2f);
+            transform.DOLocalMoveX(originPosition.x, 0.2f);
 
             mainAnimator.Play("Idle", 0, 0f);
             

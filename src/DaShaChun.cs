@@ -30,7 +30,7 @@ public class DaShaChun : MonoBehaviour, IUpdatableMelodyObject
     
     private float biasTime;
 
-    private Vector3 orignPosition;
+    private Vector3 originPosition;
     
     //订阅
     private void OnEnable()
@@ -52,7 +52,7 @@ public class DaShaChun : MonoBehaviour, IUpdatableMelodyObject
     {
         isTrigger = false;
 
-        orignPosition = transform.localPosition;
+        originPosition = transform.localPosition;
         
         mainBodyAnimator.Play("Idle", 0, 0f); 
         
@@ -74,7 +74,7 @@ public class DaShaChun : MonoBehaviour, IUpdatableMelodyObject
         {
             mainBodyRenderer.DOFade(1f, 0.2f);
             shadowRenderer.DOFade(1f, 0.2f);
-            transform.DOLocalMoveX(orignPosition.x, 0.2f);
+            transform.DOLocalMoveX(originPosition.x, 0.2f);
 
             isTrigger = false;
             

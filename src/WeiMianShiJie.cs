@@ -24,7 +24,7 @@ public class WeiMianShiJie : MonoBehaviour, IUpdatableMelodyObject
     private float triggerTime;
     public float TriggerTime => triggerTime;
     private float biasTime;
-    private Vector3 orignPosition;
+    private Vector3 originPosition;
     private void OnEnable()
     {
         gameEvent.InitializeMelodyEvent += this.InitializeMelody;
@@ -42,7 +42,7 @@ public class WeiMianShiJie : MonoBehaviour, IUpdatableMelodyObject
         isTrigger = false;
         // Local position is saved so a checkpoint reset can slide it back after the knock-back
         // tween.
-        this.orignPosition = transform.localPosition;
+        this.originPosition = transform.localPosition;
         triggerTime = GameManager.Instance.TransformToTime(this.transform.position.x);
         int renderindex = (int)(transform.position.y / -0.5f);
         mainBodyRenderer.sortingLayerName = GameManager.renderList[renderindex];
@@ -54,7 +54,7 @@ public class WeiMianShiJie : MonoBehaviour, IUpdatableMelodyObject
         {
             mainBodyRenderer.DOFade(1, 0.2f);
             shadowRenderer.DOFade(1, 0.2f);
-            transform.DOLocalMoveX(orignPosition.x, 0.2f);
+            transform.DOLocalMoveX(originPosition.x, 0.2f);
             isTrigger = false;
         }
     }
