@@ -26,15 +26,15 @@ public class GhostFire : MonoBehaviour
         }
         
         // Collider is enabled only within 1 unit of the player to limit contact checks.
-        bool condition = Vector2.Distance(PlayerControl.Instance.transform.position, transform.position) < 1f;
+        bool isPosClose = Vector2.Distance(PlayerControl.Instance.transform.position, transform.position) < 1f;
         
         // Once triggered it is not re-enabled, so it hurts at most once until isTrigger is
         // cleared.
-        if (condition && !_collider.enabled && !isTrigger)
+        if (isPosClose && !_collider.enabled && !isTrigger)
         {
             _collider.enabled = true;
         }
-        else if (!condition && _collider.enabled)
+        else if (!isPosClose && _collider.enabled)
         {
             _collider.enabled = false;
         }
