@@ -154,19 +154,19 @@ public class DaShaChun : MonoBehaviour, IUpdatableMelodyObject
             UIManager.Instance.ScoreChange(80);
         }
         
-        Sequence Sequence1 = DOTween.Sequence();
-        Sequence Sequence2 = DOTween.Sequence();
+        Sequence hitSequence = DOTween.Sequence();
+        Sequence knockBackSequence = DOTween.Sequence();
 
         // Short 0.03 s delay before the knock-back and fade begin.
-        Sequence1.AppendInterval(0.03f);
+        hitSequence.AppendInterval(0.03f);
         
         // Relative move: shifts +1 local x from its current spot over 0.2 s.
-        Sequence2.Join(transform.DOLocalMoveX(1f, 0.2f).SetEase(Ease.OutQuad).SetRelative(true));
-        Sequence2.Join(mainBodyRenderer.DOFade(0f, 0.2f));
-        Sequence2.Join(shadowRenderer.DOFade(0f, 0.2f));
+        knockBackSequence.Join(transform.DOLocalMoveX(1f, 0.2f).SetEase(Ease.OutQuad).SetRelative(true));
+        knockBackSequence.Join(mainBodyRenderer.DOFade(0f, 0.2f));
+        knockBackSequence.Join(shadowRenderer.DOFade(0f, 0.2f));
 
-        Sequence1.Append(Sequence2);
+        hitSequence.Append(knockBackSequence);
         
-        Sequence1.Play();
+        hitSequence.Play();
     }
 }

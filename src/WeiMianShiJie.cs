@@ -118,14 +118,14 @@ public class WeiMianShiJie : MonoBehaviour, IUpdatableMelodyObject
             Instantiate(GreatPrefab, this.transform.position + new Vector3(0.3f, 0.3f, 0), Quaternion.identity);
             UIManager.Instance.ScoreChange(80);
         }
-        Sequence seq = DOTween.Sequence();
-        Sequence seq1 = DOTween.Sequence();
+        Sequence hitSequence = DOTween.Sequence();
+        Sequence knockBackSequence = DOTween.Sequence();
         // A 0.03 s pause before the knock-back and fade, which run together for 0.2 s.
-        seq.AppendInterval(0.03f);
-        seq1.Join(transform.DOLocalMoveX(1, 0.2f).SetEase(Ease.OutQuad).SetRelative(true));
-        seq1.Join(mainBodyRenderer.DOFade(0, 0.2f));
-        seq1.Join(shadowRenderer.DOFade(0, 0.2f));
-        seq.Append(seq1);
-        seq.Play();
+        hitSequence.AppendInterval(0.03f);
+        knockBackSequence.Join(transform.DOLocalMoveX(1, 0.2f).SetEase(Ease.OutQuad).SetRelative(true));
+        knockBackSequence.Join(mainBodyRenderer.DOFade(0, 0.2f));
+        knockBackSequence.Join(shadowRenderer.DOFade(0, 0.2f));
+        hitSequence.Append(knockBackSequence);
+        hitSequence.Play();
     }
 }
