@@ -40,7 +40,7 @@ public class InputManager : MonoBehaviour
     /// <summary>
     /// 解析自动事件
     /// </summary>
-    private Melanchall.DryWetMidi.Interaction.Note[] array;
+    private Melanchall.DryWetMidi.Interaction.Note[] notes;
     /// <summary>
     /// 解析下标
     /// </summary>
@@ -80,7 +80,7 @@ public class InputManager : MonoBehaviour
         {
             // MIDI notes are converted one per frame before any auto event can fire; the early
             // return stops playback checks until every note has been turned into events.
-            if (midiFile != null && loadIndex < array.Length)
+            if (midiFile != null && loadIndex < notes.Length)
             {
                 LoadData();
                 loadIndex++;
@@ -169,9 +169,8 @@ public class InputManager : MonoBehaviour
 
         if (midiFile != null)
         {
-            var notes = midiFile.GetNotes();
-            array = notes.ToArray();
-            Debug.Log("MIDI Notes Loaded: " + array.Length);
+            notes = midiFile.GetNotes().ToArray();
+            Debug.Log("MIDI Notes Loaded: " + notes.Length);
         }
     }
 
@@ -193,7 +192,7 @@ public class InputManager : MonoBehaviour
                 {
                     using var stream = new MemoryStream(request.downloadHandler.data);
                     midiFile = Melanchall.DryWetMidi.Core.MidiFile.Read(stream);
-                    array = midiFile.GetNotes().ToArray();
+                    notes = midiFile.GetNotes().ToArray();
                 }
                 request.Dispose();
             };
@@ -211,7 +210,7 @@ public class InputManager : MonoBehaviour
 
     private void LoadData()
     {
-        var note = array[loadIndex];
+        var note = notes[loadIndex];
         // MIDI ticks are converted to seconds through the file's tempo map so they compare against
         // the audio source's playback time.
         double start = note.Time.ConvertTo<MetricTimeSpan>(midiFile.GetTempoMap()).TotalSeconds;
@@ -243,7 +242,7 @@ public class InputManager : MonoBehaviour
 
         // Sorting waits until the last note, because events from different notes interleave by
         // time and Update reads them in list order.
-        if (loadIndex == array.Length - 1)
+        if (loadIndex == notes.Length - 1)
         {
             // 正式排序
             noteEvents.Sort((a, b) => a.triggerTime.CompareTo(b.triggerTime));
