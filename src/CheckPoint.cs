@@ -45,7 +45,7 @@ public class CheckPoint : MonoBehaviour
             // Visual state is reset before the tween so a previous run's scale and alpha do not
             // carry over.
             vicePic.transform.localScale = Vector3.one;
-            viceRenderer.color = new Color(1f, 1f, 1f, 1f);
+            viceRenderer.color = Color.white;
             
             // 副图层放大并淡出
             Sequence spriteSequence = DOTween.Sequence();

@@ -229,7 +229,7 @@ public class UIManager : MonoBehaviour
             // Speed is 200 points a second but at least 1 a frame; e.g. at 60 fps a gap of 500
             // closes in about 2.5 seconds.
             displayScore = (int)Mathf.MoveTowards(displayScore, actualScore, Mathf.Max(1f, scoreSpeed * Time.deltaTime));
-            ScoreText.text = Mathf.FloorToInt(displayScore).ToString(); // 显示整数
+            ScoreText.text = displayScore.ToString();
         }
         else
         {
