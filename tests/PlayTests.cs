@@ -7,9 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job, played as a user would: keys, clicks and waits.
+/// One test a feature, played as a user would: keys, clicks and waits.
 /// </summary>
-public class JobTests : GameTest
+public class PlayTests : GameTest
 {
     static UIManager UI => UIManager.Instance;
 
