@@ -30,22 +30,22 @@ public class TextFX : MonoBehaviour
         transform.localScale = originalScale;
         spriteRenderer.color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, 1f);
         
-        Sequence mySequence = DOTween.Sequence();
+        Sequence effectSequence = DOTween.Sequence();
         
         // Rise lasts the whole effect: 0.5 + 0.5 = 1 s with defaults.
-        mySequence.Join(transform.DOMoveY(transform.position.y + moveHeight, vibrationDuration + fadeDuration).SetEase(Ease.OutSine));
+        effectSequence.Join(transform.DOMoveY(transform.position.y + moveHeight, vibrationDuration + fadeDuration).SetEase(Ease.OutSine));
         
-        Sequence sequence = DOTween.Sequence();
+        Sequence popSequence = DOTween.Sequence();
         // Pop timeline: 0.15 s up to 1.3x, 0.2 s back, then 0.5 s fade, totalling 0.85 s.
-        sequence.Append(transform.DOScale(originalScale * maxScale, vibrationDuration * 0.3f).SetEase(Ease.OutQuad));
-        sequence.Append(transform.DOScale(originalScale, vibrationDuration * 0.4f).SetEase(Ease.OutBack));
-        sequence.Append(spriteRenderer.DOFade(0f, fadeDuration).SetEase(Ease.InExpo));
+        popSequence.Append(transform.DOScale(originalScale * maxScale, vibrationDuration * 0.3f).SetEase(Ease.OutQuad));
+        popSequence.Append(transform.DOScale(originalScale, vibrationDuration * 0.4f).SetEase(Ease.OutBack));
+        popSequence.Append(spriteRenderer.DOFade(0f, fadeDuration).SetEase(Ease.InExpo));
         
-        mySequence.Join(sequence);
+        effectSequence.Join(popSequence);
 
         // The object destroys itself, so each effect is single-use.
-        mySequence.OnComplete(() => { Destroy(gameObject); });
+        effectSequence.OnComplete(() => { Destroy(gameObject); });
 
-        mySequence.Play();
+        effectSequence.Play();
     }
 }
